@@ -18,11 +18,7 @@ namespace AppServerLibrary
 
         private XmlNode _rootNode;
         private string _message;
-        /// <summary>
-        /// hh is the 12-hour clock with no AM/PM marker, so 14:00 and 02:00 are written the same
-        /// way.
-        /// </summary>
-        private string _dateFormat = "dd/MM/yyyy hh:mm:ss";
+        private string _dateFormat = "dd/MM/yyyy HH:mm:ss";
 
         public string dateFormat { get { return _dateFormat; } set { _dateFormat = value; } }
         
@@ -322,10 +318,9 @@ namespace AppServerLibrary
 
             foreach (XmlNode column in structureNode.ChildNodes)
             {                
-                string columnType = "";
+                string columnType = "System.String";
 
-                // A type not listed leaves columnType empty. Type.GetType("") then returns null,
-                // and the column is added as string.
+                // A type not listed is added as string.
                 switch (column.Attributes["type"].Value)
                 {
                     case "Character": columnType = "System.String"; break;
