@@ -1,7 +1,5 @@
 // Stand-in for the Open4GL client's Connection: it only holds the settings that OpenAppObject
 // reads to reach the stand-in server.
-using System;
-
 namespace Progress.Open4GL.Proxy
 {
     public class Connection
