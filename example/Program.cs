@@ -14,7 +14,7 @@ namespace AppServerLibrary.Example
 
         public static void Main()
         {
-            // XMLToDataTable reads decimals with a point and dates as dd/MM/yyyy under the current culture.
+            // XMLToDataTable reads dates as dd/MM/yyyy under the current culture.
             CultureInfo.CurrentCulture = new CultureInfo("en-GB");
 
             // The server's part: a procedure served by the stand-in server in stubs/Progress.Open4GL.

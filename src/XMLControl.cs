@@ -197,18 +197,20 @@ namespace AppServerLibrary
                                     // Dates are written as ddMMyyyy with no separators, for
                                     // example 05/03/2024 becomes "05032024". fillObject expects
                                     // exactly this 8-digit form.
-                                    n.InnerText = ((System.DateTime)prop.GetValue(currentObj, null)).ToString("dd/MM/yyyy").Replace("/", "");
+                                    n.InnerText = ((System.DateTime)prop.GetValue(currentObj, null)).ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).Replace("/", "");
                                     break;
                                 case "System.Decimal":
                                     // This keeps exactly two implied decimals with no separators.
                                     // For example, 1234.5 becomes "1,234.50" and then "123450".
-                                    // Values below 1 keep a leading zero: 0.5 becomes "050". The
-                                    // format assumes "," and "." are the current culture's
-                                    // separators.
-                                    n.InnerText = ((decimal)prop.GetValue(currentObj, null)).ToString("0,0.00").Replace(",", "").Replace(".", "");
+                                    // Values below 1 keep a leading zero: 0.5 becomes "050".
+                                    n.InnerText = ((decimal)prop.GetValue(currentObj, null)).ToString("0,0.00", System.Globalization.CultureInfo.InvariantCulture).Replace(",", "").Replace(".", "");
                                     break;
                                 case "System.Single":
-                                    n.InnerText = ((float)prop.GetValue(currentObj, null)).ToString("0,0.00").Replace(",", "").Replace(".", "");
+                                    n.InnerText = ((float)prop.GetValue(currentObj, null)).ToString("0,0.00", System.Globalization.CultureInfo.InvariantCulture).Replace(",", "").Replace(".", "");
+                                    break;
+                                case "System.Boolean":
+                                    // fillObject reads only "1" as true.
+                                    n.InnerText = ((bool)prop.GetValue(currentObj, null) ? "1" : "0");
                                     break;
                                 default:
                                     // A null value throws here. The catch records the message and
@@ -285,6 +287,10 @@ namespace AppServerLibrary
                                 // becomes "12.5".
                                 n.InnerText = dr[dc].ToString().Replace(',', '.');
                                 break;
+                            case "System.Boolean":
+                                // XMLToDataTable reads only "1" as true.
+                                n.InnerText = ((bool)dr[dc] ? "1" : "0");
+                                break;
                             default:
                                 n.InnerText = dr[dc].ToString();
                                 break;
@@ -353,7 +359,13 @@ namespace AppServerLibrary
                     {                            
                         // Only the text "1" is true. Any other text, including "true", is false.
                         case "System.Boolean": dr[column.Attributes["name"].Value] = ((column.InnerText == "1") ? true : false); continue;
+                        // dataTableToXML writes decimals with a point, whatever the culture.
+                        case "System.Decimal": if (column.InnerText != "") dr[column.Attributes["name"].Value] = Decimal.Parse(column.InnerText, System.Globalization.CultureInfo.InvariantCulture); continue;
                     }
+
+                    // An empty value is a null cell, as dataTableToXML writes one; text stays text.
+                    if (column.InnerText == "" && table.Columns[column.Attributes["name"].Value].DataType != typeof(string))
+                        continue;
 
                     // Other values are assigned as text and converted by the DataColumn, so the
                     // format must parse under the current culture.
@@ -434,9 +446,10 @@ namespace AppServerLibrary
                                     break;
                                 case "System.Decimal":
                                     // Reads two implied decimals, for example "123450" becomes
-                                    // "00123450", then "001234.50", then 1234.50. The "000" prefix
-                                    // lets short inputs like "5" produce "0.05".
-                                    string value = "000" + columnNode.InnerText;
+                                    // "000123450", then "0001234.50", then 1234.50. The "000" prefix,
+                                    // put after a minus sign, lets short inputs like "5" produce
+                                    // "0.05" and "-5" produce "-0.05".
+                                    string value = columnNode.InnerText.Insert((columnNode.InnerText.StartsWith("-") ? 1 : 0), "000");
                                     string decim = value.Substring(value.Length - 2, 2);
                                     value = value.Substring(0, value.Length - 2);
                                     value = value + "." + decim;
@@ -444,7 +457,7 @@ namespace AppServerLibrary
                                     prop.SetValue(currentObj, Decimal.Parse(value, cultureInfo.NumberFormat), null);
                                     break;
                                 case "System.Single":
-                                    value = "000" + columnNode.InnerText;
+                                    value = columnNode.InnerText.Insert((columnNode.InnerText.StartsWith("-") ? 1 : 0), "000");
                                     decim = value.Substring(value.Length - 2, 2);
                                     value = value.Substring(0, value.Length - 2);
                                     value = value + "." + decim;

@@ -16,6 +16,7 @@ namespace AppServerLibrary.Tests
             public int quantity { get; set; }
             public decimal price { get; set; }
             public DateTime date { get; set; }
+            public bool paid { get; set; }
         }
 
         [Fact]
@@ -31,17 +32,21 @@ namespace AppServerLibrary.Tests
         [Fact]
         public void objectToXMLThenFillObjectGivesTheListBack()
         {
-            CultureInfo.CurrentCulture = new CultureInfo("en-GB");
             List<Item> items = new List<Item>
             {
-                new Item { name = "bolt", quantity = 3, price = 1234.5m, date = new DateTime(2024, 3, 5) },
-                new Item { name = "nut", quantity = 10, price = 0.5m, date = new DateTime(2023, 12, 31) }
+                new Item { name = "bolt", quantity = 3, price = 1234.5m, date = new DateTime(2024, 3, 5), paid = true },
+                new Item { name = "nut", quantity = 10, price = 0.5m, date = new DateTime(2023, 12, 31) },
+                new Item { name = "refund", quantity = 1, price = -12.5m, date = new DateTime(2024, 1, 2) }
             };
             XMLControl xml = new XMLControl();
             List<Item> back = new List<Item>();
 
-            xml.fillObject(back, xml.objectToXML(items), typeof(Item));
-            Assert.Equal(items, back);
+            foreach (string culture in new[] { "en-GB", "de-DE", "fr-FR" })
+            {
+                CultureInfo.CurrentCulture = new CultureInfo(culture);
+                xml.fillObject(back, xml.objectToXML(items), typeof(Item));
+                Assert.Equal(items, back);
+            }
 
             xml.fillObject(back, "", typeof(Item));
             Assert.Equal(items, back);
@@ -52,19 +57,23 @@ namespace AppServerLibrary.Tests
         [Fact]
         public void dataTableToXMLThenXMLToDataTableGivesTheRowsBack()
         {
-            CultureInfo.CurrentCulture = new CultureInfo("en-GB");
             DataTable table = new DataTable();
             table.Columns.Add("name", typeof(string));
             table.Columns.Add("quantity", typeof(int));
             table.Columns.Add("price", typeof(decimal));
             table.Columns.Add("shipped", typeof(DateTime));
-            table.Rows.Add("bolt", 3, 12.5m, new DateTime(2024, 3, 5, 14, 30, 0));
-            table.Rows.Add("nut", 10, 0.25m, new DateTime(2024, 12, 1, 2, 30, 0));
+            table.Columns.Add("paid", typeof(bool));
+            table.Rows.Add("bolt", 3, 12.5m, new DateTime(2024, 3, 5, 14, 30, 0), true);
+            table.Rows.Add("nut", 10, 0.25m, new DateTime(2024, 12, 1, 2, 30, 0), false);
+            table.Rows.Add("washer", DBNull.Value, DBNull.Value, DBNull.Value, false);
             XMLControl xml = new XMLControl();
 
-            DataTable back = xml.XMLToDataTable(xml.dataTableToXML(table));
-
-            Assert.Equal(table.Rows.Cast<DataRow>().Select(r => r.ItemArray), back.Rows.Cast<DataRow>().Select(r => r.ItemArray));
+            foreach (string culture in new[] { "en-GB", "de-DE" })
+            {
+                CultureInfo.CurrentCulture = new CultureInfo(culture);
+                DataTable back = xml.XMLToDataTable(xml.dataTableToXML(table));
+                Assert.Equal(table.Rows.Cast<DataRow>().Select(r => r.ItemArray), back.Rows.Cast<DataRow>().Select(r => r.ItemArray));
+            }
             Assert.Null(xml.XMLToDataTable("<table><records/></table>"));
             DataTable logical = xml.XMLToDataTable("<table><structure><column name=\"paid\" type=\"Logical\"/></structure></table>");
             Assert.Equal(typeof(string), logical.Columns["paid"].DataType);
