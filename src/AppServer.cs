@@ -66,6 +66,9 @@ namespace AppServerLibrary
                 this._connection.Password = this._password;
                 this._connection.AppServerInfo = null;
                 this._connection.SessionModel = this.operationMode;
+                // A second connect first releases the application object of the first.
+                if (this._openAppObject != null)
+                    this._openAppObject.Dispose();
                 // Creating the OpenAppObject is what actually reaches the server, so a bad URL or
                 // bad credentials surface here.
                 this._openAppObject = new OpenAppObject(this._connection, this._appServerName);
