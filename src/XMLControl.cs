@@ -355,17 +355,19 @@ namespace AppServerLibrary
 
                 foreach (XmlNode column in row.ChildNodes)
                 {
-                    switch (table.Columns[column.Attributes["name"].Value].DataType.ToString())
+                    // An empty value is a null cell, as dataTableToXML writes one; text stays text,
+                    // and a Boolean reads as false below.
+                    Type dataType = table.Columns[column.Attributes["name"].Value].DataType;
+                    if (column.InnerText == "" && dataType != typeof(string) && dataType != typeof(bool))
+                        continue;
+
+                    switch (dataType.ToString())
                     {                            
                         // Only the text "1" is true. Any other text, including "true", is false.
                         case "System.Boolean": dr[column.Attributes["name"].Value] = ((column.InnerText == "1") ? true : false); continue;
                         // dataTableToXML writes decimals with a point, whatever the culture.
-                        case "System.Decimal": if (column.InnerText != "") dr[column.Attributes["name"].Value] = Decimal.Parse(column.InnerText, System.Globalization.CultureInfo.InvariantCulture); continue;
+                        case "System.Decimal": dr[column.Attributes["name"].Value] = Decimal.Parse(column.InnerText, System.Globalization.CultureInfo.InvariantCulture); continue;
                     }
-
-                    // An empty value is a null cell, as dataTableToXML writes one; text stays text.
-                    if (column.InnerText == "" && table.Columns[column.Attributes["name"].Value].DataType != typeof(string))
-                        continue;
 
                     // Other values are assigned as text and converted by the DataColumn, so the
                     // format must parse under the current culture.
