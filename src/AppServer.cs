@@ -175,7 +175,7 @@ namespace AppServerLibrary
                     // null table is sent with an empty name and zero fields.
                     case AppServerParameterDataType.DataTable:
 
-                        meta = new TempTableMetaData((param.asDataTable == null ? ("") : param.asDataTable.TableName), "", (param.asDataTable == null ? 0 : param.asDataTable.Columns.Count), false, 0, "", "", "");
+                        meta = new TempTableMetaData((param.asDataTable == null ? "" : param.asDataTable.TableName), "", (param.asDataTable == null ? 0 : param.asDataTable.Columns.Count), false, 0, "", "", "");
 
                         if (param.asDataTable != null)
                         {
@@ -184,7 +184,7 @@ namespace AppServerLibrary
                             // metadata.
                             for (int j = 0; j < param.asDataTable.Columns.Count; j++)
                             {
-                                string columnType = param.asDataTable.Columns[j].DataType.Name.ToString(),
+                                string columnType = param.asDataTable.Columns[j].DataType.Name,
                                     columnName = param.asDataTable.Columns[j].ColumnName;
 
                                 switch (columnType)
@@ -224,8 +224,6 @@ namespace AppServerLibrary
                 // All parameters are positional, so the collection order must match the
                 // procedure's parameter order.
                 this._openAppObject.RunProc(program, p);
-
-                string response = p.ProcReturnString;
 
                 i = 0;
                 while (parameters != null && i < parameters.count)

@@ -17,9 +17,6 @@ namespace Progress.Open4GL.Proxy
         private object[] _values;
         private int[] _modes;
         private object[] _outputs;
-        private string _procReturnString;
-
-        public string ProcReturnString { get { return this._procReturnString; } }
 
         public ParamArray(int count)
         {
@@ -61,7 +58,7 @@ namespace Progress.Open4GL.Proxy
         internal void run(Func<object[], string> procedure)
         {
             object[] values = (object[])this._values.Clone();
-            this._procReturnString = procedure(values);
+            procedure(values);
 
             for (int i = 0; i < values.Length; i++)
             {
