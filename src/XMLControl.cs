@@ -364,7 +364,7 @@ namespace AppServerLibrary
                     switch (dataType.ToString())
                     {                            
                         // Only the text "1" is true. Any other text, including "true", is false.
-                        case "System.Boolean": dr[column.Attributes["name"].Value] = ((column.InnerText == "1") ? true : false); continue;
+                        case "System.Boolean": dr[column.Attributes["name"].Value] = (column.InnerText == "1"); continue;
                         // dataTableToXML writes decimals with a point, whatever the culture.
                         case "System.Decimal": dr[column.Attributes["name"].Value] = Decimal.Parse(column.InnerText, System.Globalization.CultureInfo.InvariantCulture); continue;
                     }
