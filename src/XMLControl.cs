@@ -171,12 +171,12 @@ namespace AppServerLibrary
                 }
 
                 //Adiciona o noh que contera os registros
-                structureNode = this.createElement(null, "records");
+                XmlNode recordsNode = this.createElement(null, "records");
                 foreach (object currentObj in list)
                 {
 
                     //Adiciona o noh registro
-                    XmlNode recordNode = this.createElement(structureNode, "record");
+                    XmlNode recordNode = this.createElement(recordsNode, "record");
 
                     //Percorre todas as propriedades do objeto e acrescenta um node para cada
                     foreach (System.Reflection.PropertyInfo prop in currentObj.GetType().GetProperties())
